@@ -3,7 +3,6 @@
 set -e
 cd "$(dirname "$0")"
 pkgs="libwebkit2gtk-4.1-0 libnotify4 xvfb xauth x11-utils"
-# shellcheck disable=SC2086
 if ! dpkg -s $pkgs >/dev/null 2>&1; then
   apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y --no-install-recommends $pkgs
 fi
