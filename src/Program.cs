@@ -1,5 +1,4 @@
 using Photino.NET;
-using System.Runtime.CompilerServices;
 
 namespace Kluvan.Desktop;
 
