@@ -27,7 +27,7 @@ check "startup failure is reported" '[ $rc = 1 ] && [ ! -e "$t/fail/report.txt" 
   "Kluvan Desktop failed to start: ArgumentException. Contact support@helpdesk.example." ]'
 
 ./run.sh >/dev/null & pid=$!
-for _ in $(seq 30); do xwininfo -root -tree | grep -q '"Kluvan"' && break; sleep 1; done
+for _ in $(seq 30); do xwininfo -root -tree 2>/dev/null | grep -q '"Kluvan"' && break; sleep 1; done
 check "window start" 'xwininfo -root -tree | grep -q "\"Kluvan\"" && [ -d "$XDG_DATA_HOME/ValnoLix/Kluvan/Desktop/webview" ] && kill -0 $pid'
 kill $pid 2>/dev/null; wait $pid 2>/dev/null
 
